@@ -73,6 +73,10 @@ namespace Tests
             Game.Run("key D", "frames 40", "unkey D", "frames 5");
             Assert.Empty(Game.All<ItemHandler>());
             Assert.Equal(new[] { "11", "1" }, new[] { i._items[6], i._itemNumber[6].ToString() });
+            Game.SetTile(x + 2, g - 1, "dirt");
+            Game.Run($"mouse {x + 2.5f} {g - 0.5f}", "down", "frames 120", "up", "frames 30");
+            Assert.Empty(Game.All<ItemHandler>());
+            Assert.Equal(21, i._itemNumber[4]);
         }
 
         [Fact]
