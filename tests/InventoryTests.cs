@@ -65,7 +65,7 @@ namespace Tests
             int x = Game.Column(p), g = Game.Ground(p);
             Game.Run($"mouse {x + 2.5f} {g + 0.5f}", "down", "frames 60");
             Assert.Equal("grass", Game.TileAt(x + 2, g));
-            Assert.True(p.GetComponent<Animator>().GetBool("PickAxe"));
+            Assert.True(p.GetComponent<Animator>().raised.Contains("PickAxe"));
             Game.Run("frames 60", "up", "frames 30");
             Assert.Null(Game.TileAt(x + 2, g));
             Assert.Equal(99, i._itemNumber[0]);
@@ -87,10 +87,10 @@ namespace Tests
             Assert.Equal(new[] { "Held pickaxe" }, hi._holdingItems.Where(h => h.activeSelf).Select(h => h.name));
             Game.Run("click Slot1", "down", "frames 2", "up");
             Assert.Equal(new[] { "Held axe" }, hi._holdingItems.Where(h => h.activeSelf).Select(h => h.name));
-            Assert.True(p.GetComponent<Animator>().GetBool("Axe"));
+            Assert.True(p.GetComponent<Animator>().raised.Contains("Axe"));
             Game.Run("frames 60", "click Slot2", "down", "frames 2", "up");
             Assert.Equal(new[] { "Held sword" }, hi._holdingItems.Where(h => h.activeSelf).Select(h => h.name));
-            Assert.True(p.GetComponent<Animator>().GetBool("Sword"));
+            Assert.True(p.GetComponent<Animator>().raised.Contains("Sword"));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Tests
             Game.Run("key A", "key LeftShift", "frames 20");
             Assert.Equal(-7.5f, p.GetComponent<Rigidbody2D>().velocity.x, 3);
             Assert.True(p.transform.localScale.x < 0);
-            Assert.True(p.GetComponent<Animator>().GetBool("Run"));
+            Assert.True(p.GetComponent<Animator>().raised.Contains("Run"));
             Game.Run("unkey A", "unkey LeftShift", "frames 60");
             Assert.InRange(Camera.main.transform.position.x - p.transform.position.x, -0.1f, 0.1f);
 

@@ -96,7 +96,6 @@ namespace UnityEngine
         public static float Sin(float f) => MathF.Sin(f);
         public static float Cos(float f) => MathF.Cos(f);
         public static int RoundToInt(float f) => (int)Math.Round(f);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
         public static float Clamp01(float f) => Math.Clamp(f, 0, 1);
         public static float InverseLerp(float a, float b, float v) => a == b ? 0 : Clamp01((v - a) / (b - a));
         public static float MoveTowards(float current, float target, float maxDelta) =>
@@ -143,8 +142,7 @@ namespace UnityEngine
 
     public static class Random
     {
-        static System.Random random = new System.Random();
-        public static void InitState(int seed) => random = new System.Random(seed);
+        static readonly System.Random random = new System.Random();
         /// <summary>Ints exclude max; floats include it.</summary>
         public static int Range(int min, int max) => max <= min ? min : random.Next(min, max);
         public static float Range(float min, float max) => min + (float)random.NextDouble() * (max - min);

@@ -178,7 +178,6 @@ namespace UnityEngine
         }
         public int childCount => children.Count;
         public Transform GetChild(int index) => index < children.Count ? children[index] : throw new UnityException("Transform child out of bounds");
-        public Transform root => parent == null ? this : parent.root;
 
         public void SetParent(Transform newParent, bool worldPositionStays = true)
         {

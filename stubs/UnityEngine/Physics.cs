@@ -49,7 +49,6 @@ namespace UnityEngine
     {
         public Collider2D collider { get; }
         public GameObject gameObject => collider.gameObject;
-        public Transform transform => collider.transform;
         internal Collision2D(Collider2D other) { collider = other; }
     }
 

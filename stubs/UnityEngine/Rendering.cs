@@ -71,7 +71,6 @@ namespace UnityEngine
         string state = "";
 
         public void SetBool(string name, bool value) => bools[name] = value;
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
         public void SetTrigger(string name) => triggers.Add(name);
         public void ResetTrigger(string name) => triggers.Remove(name);
         public void Play(string stateName) => state = stateName;
