@@ -162,7 +162,7 @@ namespace Play
 
         static void MainMenu()
         {
-            Camera cam = MainCamera(new Vector3(0, 58, -10));
+            MainCamera(new Vector3(0, 58, -10));
             World(true, Tiles());
             Transform canvas = Make("Canvas", null, Vector3.zero).transform;
 
