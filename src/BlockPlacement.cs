@@ -117,8 +117,9 @@ public class BlockPlacement : MonoBehaviour
                         int chunkMainPosY = GetChunkMainPos(mousePosy);
                         Chunk ch = GetChunk(chunkMainPosX, chunkMainPosY);
                 
-                        // -1 marks an empty cell; placing only ever happens into one.
-                        if (ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == -1)
+                        // -1 marks an empty cell; placing only ever happens into one, and only in a
+                        // loaded chunk.
+                        if (ch != null && ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == -1)
                         {
                             int tilePosition = i._currentItem[1] - '0';
 
@@ -205,7 +206,7 @@ public class BlockPlacement : MonoBehaviour
                         // item from ir._blocks.
                         for (int tilePosition = 0; tilePosition < ti._tile.Length; tilePosition++)
                         {
-                            if (ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == tilePosition && !pa._block)
+                            if (ch != null && ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == tilePosition && !pa._block)
                             {
                                 // Counts qualifying frames, not seconds: the tile breaks on the
                                 // third while the button is held, then the count resets. Each
@@ -379,7 +380,7 @@ public class BlockPlacement : MonoBehaviour
                     int chunkMainPosY = GetChunkMainPos(pos.y);
                     Chunk ch = GetChunk(chunkMainPosX, chunkMainPosY);
             
-                    if (ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == -1)
+                    if (ch != null && ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == -1)
                     {
                         if (i._itemNumber[i._currentPosition] > 0)
                         {
@@ -412,7 +413,7 @@ public class BlockPlacement : MonoBehaviour
         
                     for (int tilePosition = 0; tilePosition < ti._tile.Length; tilePosition++)
                     {
-                        if (ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == tilePosition && !pa._block)
+                        if (ch != null && ch.GetChunkTile(new Vector3Int(pos.x, pos.y, 0)) == tilePosition && !pa._block)
                         {
                             // Shares _timer with the PC path; here each call counts as one hit, so
                             // the third call breaks the tile.
@@ -483,8 +484,8 @@ public class BlockPlacement : MonoBehaviour
                 
                 int tilePosition = i._currentItem[1] - '0';
 
-                if (ch.GetChunkTile(blockPosBot) != -1 || ch.GetChunkTile(blockPosRight) != -1 ||
-                    ch.GetChunkTile(blockPosLeft) != -1)
+                if (ch != null && (ch.GetChunkTile(blockPosBot) != -1 || ch.GetChunkTile(blockPosRight) != -1 ||
+                    ch.GetChunkTile(blockPosLeft) != -1))
                 {
                     if (spawnTorch)
                     {

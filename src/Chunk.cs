@@ -226,8 +226,7 @@ public class Chunk : MonoBehaviour
                 {
                     if (itemGo.GetComponent<SpriteRenderer>().sprite == ir._blocks[i].GetComponent<SpriteRenderer>().sprite)
                     {
-                        // The first digit is the registry category and the rest is the index; only
-                        // one digit of the index is read back below.
+                        // The first digit is the registry category and the rest is the index.
                         spriteString = "1" + i;
                         i = ir._blocks.Length;
                     }
@@ -258,7 +257,7 @@ public class Chunk : MonoBehaviour
                 }
                 int
                     itemType = Convert.ToInt32(spriteString[0]) - 48,
-                    spriteType = Convert.ToInt32(spriteString[1]) - 48,
+                    spriteType = Convert.ToInt32(spriteString.Substring(1)),
                     frozen = 0;
 
                 if (itemGo.GetComponent<Rigidbody2D>().bodyType == RigidbodyType2D.Kinematic)

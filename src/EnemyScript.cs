@@ -145,10 +145,11 @@ public class EnemyScript : ITakeDamage
     IEnumerator ChangeColor()
     {
         Color col = GetComponent<SpriteRenderer>().color;
+        float red = col.r;
         col.r = 1;
         GetComponent<SpriteRenderer>().color = col;
         yield return new WaitForSeconds(0.3f);
-        col.r = 0;
+        col.r = red;
         GetComponent<SpriteRenderer>().color = col;
     }
     /// <summary>
@@ -178,11 +179,12 @@ public class EnemyScript : ITakeDamage
         {
             walk(0);
         }
+        // Freed before the next loop starts, so that the next loop holds it again.
+        _canIdle = true;
         if (!_nearPlayer)
         {
             StartCoroutine(Idle());
         }
-        _canIdle = true;
     }
 
 }

@@ -86,7 +86,7 @@ public class LoadManager : MonoBehaviour
         _rightBorder = (int)_position.x + _size * 2;
         _topBorder = (int)_position.y + _size * 2;
         _leftBorder = (int)_position.x - _startX * 2 - _size * 2;
-        _botBorder = (int)_position.y - _startY * 2 + _size * 5;
+        _botBorder = (int)_position.y - _startY * 2 - _size * 5;
         if (_mainScene)
         {
             _botBorder = (int)_position.y - _size * 5;

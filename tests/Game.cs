@@ -15,6 +15,8 @@ namespace Tests
     static class Game
     {
         public static string Data;
+        /// <summary>What the game logs: an exception in a script is written here and play goes on.</summary>
+        public static StringWriter Errors;
 
         public static void Start(bool pc = true, bool fresh = true)
         {
@@ -23,6 +25,7 @@ namespace Tests
                 Data = Path.Combine(Path.GetTempPath(), "blockgame-" + Guid.NewGuid());
                 Environment.SetEnvironmentVariable("GAME_DATA", Data);
             }
+            Console.SetError(Errors = new StringWriter());
             Host.Start(pc);
         }
         public static string Run(params string[] commands) => string.Concat(commands.Select(Host.Execute));

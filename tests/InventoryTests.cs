@@ -32,6 +32,10 @@ namespace Tests
             Click(x - 1.5f, g + 1.5f);
             Assert.Null(Game.TileAt(x - 2, g + 1));
             Assert.Equal(0, i._itemNumber[4]);
+            i._itemNumber[4] = 5;
+            Click(x + 0.5f, 300);
+            Assert.Equal(5, i._itemNumber[4]);
+            Assert.Empty(Game.Errors.ToString());
         }
 
         [Fact]
@@ -77,6 +81,8 @@ namespace Tests
             Game.Run($"mouse {x + 2.5f} {g - 0.5f}", "down", "frames 120", "up", "frames 30");
             Assert.Empty(Game.All<ItemHandler>());
             Assert.Equal(21, i._itemNumber[4]);
+            Game.Run("click Slot0", $"mouse {x} 300", "down", "frames 5", "up");
+            Assert.Empty(Game.Errors.ToString());
         }
 
         [Fact]
@@ -114,6 +120,12 @@ namespace Tests
             Game.Run("click Slot3", $"touch {x - 1.5f} {g + 1.5f}", "frames 2", "untouch", "click ActButton", "frames 1");
             Assert.Equal(9, i._itemNumber[3]);
             Assert.True(GameObject.FindGameObjectWithTag("TorchLight"));
+            Game.Run("click Slot4", $"touch {x + 5.5f} {g + 1.5f}", "frames 2", "untouch");
+            int[] counts = i._itemNumber.ToArray();
+            Game.Teleport(p, x + 300, 80, 300);
+            foreach (string slot in new[] { "Slot4", "Slot0", "Slot3" }) Game.Run($"click {slot}", "click ActButton", "frames 1");
+            Assert.Equal(counts, i._itemNumber);
+            Assert.Empty(Game.Errors.ToString());
         }
 
         [Fact]

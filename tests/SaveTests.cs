@@ -15,15 +15,23 @@ namespace Tests
             int x = Game.Column(p), g = Game.Ground(p);
             Game.Run("click Slot4", $"mouse {x + 2.5f} {g + 3.5f}", "down", "frames 1", "up", "frames 1");
             Assert.Equal("dirt", Game.TileAt(x + 2, g + 3));
+            // A registry of eleven blocks, and a dropped block of the eleventh.
+            ItemRegistry ir = Game.Find<ItemRegistry>();
+            ir._blocks = ir._blocks.Concat(Enumerable.Range(0, 7).Select(n => Object.Instantiate(ir._blocks[0]))).ToArray();
+            ir._blocks[10].GetComponent<SpriteRenderer>().sprite = new Sprite("eleventh");
+            Object.Instantiate(ir._blocks[10], p.transform.position + new Vector3(-4, 0, 0), Quaternion.identity, GameObject.Find("ItemsRoot").transform);
+            Game.Run("frames 60");
             var terrain = Game.Terrain(x, g, 12);
             var trees = Game.Trees();
             Vector3 home = p.transform.position;
             Game.Teleport(p, home.x + 300, 80, 300);
+            Assert.Empty(Game.All<ItemHandler>());
             Assert.Null(Game.ChunkAt(x, g));
             Assert.True(File.Exists(Path.Combine(Game.Data, "MapData1", $"map.{Chunk(x)},{Chunk(g)}0")));
             Game.Teleport(p, home.x, home.y, 300);
             Assert.Equal(terrain, Game.Terrain(x, g, 12));
             Assert.Equal(trees, Game.Trees());
+            Assert.Equal("eleventh", Game.Find<ItemHandler>().GetComponent<SpriteRenderer>().sprite.name);
         }
         static int Chunk(int v) => (int)System.Math.Floor(v / 16f) * 16;
 

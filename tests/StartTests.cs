@@ -81,6 +81,10 @@ namespace Tests
             Assert.Contains(after, c => c.x > before.Max(b => b.x));
             Assert.DoesNotContain(after, c => c.x == before.Min(b => b.x));
             Assert.True(Game.ChunkAt(Game.Column(p), Game.Ground(p)) != null);
+            // The start offset of a camera that started at the origin: the chunks under the screen load too.
+            foreach (LoadManager l in Game.All<LoadManager>()) (l._startX, l._startY) = (17, 10);
+            Game.Run("frames 60");
+            Assert.True(Game.ChunkAt(Game.Column(p), (int)Camera.main.transform.position.y - 10) != null);
         }
 
         [Fact]

@@ -1,4 +1,6 @@
+using System.Collections;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -14,11 +16,16 @@ namespace Tests
             Game.Find<SunMovement>()._angle = 270;
             EnemySpawning spawner = Game.Find<EnemySpawning>();
             EnemyScript enemy = Object.Instantiate(spawner._enemy, p.transform.position + new Vector3(1.2f, -0.9f, 0), Quaternion.identity, spawner._enemyRoot.transform).GetComponent<EnemyScript>();
+            // A second enemy far from the player wanders, with one idle loop beside its speed loop.
+            float far = p.transform.position.x + 30;
+            EnemyScript wanderer = Object.Instantiate(spawner._enemy, new Vector3(far, Game.Find<Generation>().GetMapHeight((int)far) + 2, 0), Quaternion.identity, spawner._enemyRoot.transform).GetComponent<EnemyScript>();
             Game.Run("frames 30", "click Slot2", "down", "frames 30");
             Assert.Equal(15, enemy._health);
             Assert.Equal(1, enemy.GetComponent<SpriteRenderer>().color.r);
             Game.Run("frames 240", "up", "frames 2");
             Assert.False(enemy);
+            var routines = (IList)typeof(Engine).GetField("routines", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+            Assert.Equal(2, routines.Cast<object>().Count(r => r.GetType().GetField("owner").GetValue(r) == wanderer));
         }
 
         [Fact]
