@@ -43,8 +43,6 @@ public class Player : ITakeDamage
                     _moveButtons[i].SetActive(false);
                 }
             }
-            // Overwritten on the next line; the save slot comes from Load._newGame.
-            _newGame = 0;
             _facingRight = true;
             _newGame = Load._newGame;
             _jumpCount = _jumpCountValue;
@@ -57,7 +55,7 @@ public class Player : ITakeDamage
         }
         // Runs even on the menu player. Hit flashes stay off for the first second, so setting
         // health from a load does not flash red.
-        StartCoroutine(lol());
+        StartCoroutine(DelayHitFlash());
     }
     private void FixedUpdate()
     {
@@ -81,7 +79,7 @@ public class Player : ITakeDamage
             Death();
         }
     }
-    private IEnumerator lol()
+    private IEnumerator DelayHitFlash()
     {
         yield return new WaitForSeconds(1);
         _started = true;
