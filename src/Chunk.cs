@@ -71,7 +71,7 @@ public class Chunk : MonoBehaviour
         // Reset to false by loading or generation and set true again once that finishes, so a
         // chunk is never saved half built.
         _canSave = true;
-        Set_position();
+        SetPosition();
         // A save file exists per chunk position and layer; the main scene always regenerates,
         // because its map folder is wiped at start.
         if (File.Exists(Application.persistentDataPath + "/MapData" + _newGame + "/" + SaveSystem._mapPath + "." + _saveName + _backGroundRoot) && !g._mainScene)
@@ -86,7 +86,7 @@ public class Chunk : MonoBehaviour
             generation();
         }
     }
-    void Set_position()
+    void SetPosition()
     {
         //change colliderSize
         Vector2 colliderSize = GetComponent<BoxCollider2D>().size;
