@@ -66,7 +66,7 @@ public class LoadManager : MonoBehaviour
     /// Rebuilds the list of chunk positions from the root's children every frame; LoadChunk relies
     /// on it being current.
     /// </summary>
-    private void Manager()
+    private void UpdateChunkList()
     {
         _chunks = new List<Vector3>();
         foreach (Transform _t in _chunkRoot.transform)
@@ -95,9 +95,8 @@ public class LoadManager : MonoBehaviour
     }
     private void LoadChunk()
     {
-        Manager();
+        UpdateChunkList();
         
-        int _top, _bot, _left, _right; 
         var _l = 0;
         // Raises the left border to the next multiple of _size so spawned chunks land on the grid.
         // With _size 16, -37 becomes -32. The loop also stops on a negative multiple because C# %
@@ -109,24 +108,19 @@ public class LoadManager : MonoBehaviour
             else
                 _leftBorder++;
         }
-        var _r = 0;
-        while(_r < _size)
+        var _b = 0;
+        while(_b < _size)
         {
             if (_botBorder % _size == 0)
-                _r = _size;
+                _b = _size;
             else
                 _botBorder++;
         }
-        _top = _topBorder;
-        _bot = _botBorder;
-        _left = _leftBorder;
-        _right = _rightBorder;
-
         // Both ends are exclusive, so a chunk is spawned only where its origin lies strictly
         // before the right and top borders.
-        for(int _x = _left; _x < _right; _x += _size)
+        for(int _x = _leftBorder; _x < _rightBorder; _x += _size)
         {
-            for(int _y = _bot; _y < _top; _y += _size)
+            for(int _y = _botBorder; _y < _topBorder; _y += _size)
             {
                 _exists = false;
                 // Linear scan over every loaded chunk for each cell; cost grows with chunks times
