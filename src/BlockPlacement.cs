@@ -55,9 +55,9 @@ public class BlockPlacement : MonoBehaviour
             {
                 if (markedBlock.position.z == 0f)
                 {
-                    Vector3 ov = markedBlock.position;
-                    ov.z = 1f;
-                    markedBlock.position = ov;
+                    Vector3 releasedPos = markedBlock.position;
+                    releasedPos.z = 1f;
+                    markedBlock.position = releasedPos;
                 }
             }
         }
@@ -80,9 +80,9 @@ public class BlockPlacement : MonoBehaviour
         else
         {
             _markedBlock.SetActive(false);
-            foreach (Transform ov in _markedBlockRoot.transform)
+            foreach (Transform markedBlock in _markedBlockRoot.transform)
             {
-                Destroy(ov.gameObject);
+                Destroy(markedBlock.gameObject);
             }
         }
     }
@@ -108,13 +108,13 @@ public class BlockPlacement : MonoBehaviour
                         // Math.Floor rather than an int cast so negative coordinates land in the
                         // right cell: -0.3 floors to -1, while a cast gives 0.
                         int mousePosX = (int)Math.Floor(mousePos.x);
-                        int mousePosy = (int)Math.Floor(mousePos.y);
-                        int mousePosz = 0;
-                        Vector3Int pos = new Vector3Int(mousePosX, mousePosy, mousePosz);
+                        int mousePosY = (int)Math.Floor(mousePos.y);
+                        int mousePosZ = 0;
+                        Vector3Int pos = new Vector3Int(mousePosX, mousePosY, mousePosZ);
 
                         
                         int chunkMainPosX = GetChunkMainPos(mousePosX);
-                        int chunkMainPosY = GetChunkMainPos(mousePosy);
+                        int chunkMainPosY = GetChunkMainPos(mousePosY);
                         Chunk ch = GetChunk(chunkMainPosX, chunkMainPosY);
                 
                         // -1 marks an empty cell; placing only ever happens into one, and only in a
@@ -194,13 +194,13 @@ public class BlockPlacement : MonoBehaviour
                     {
                         mousePos.z = 0;
                         int mousePosX = (int)Math.Floor(mousePos.x);
-                        int mousePosy = (int)Math.Floor(mousePos.y);
-                        int mousePosz = 0;
-                        Vector3Int pos = new Vector3Int(mousePosX, mousePosy, mousePosz);
+                        int mousePosY = (int)Math.Floor(mousePos.y);
+                        int mousePosZ = 0;
+                        Vector3Int pos = new Vector3Int(mousePosX, mousePosY, mousePosZ);
 
                         
                         int chunkMainPosX = GetChunkMainPos(mousePosX);
-                        int chunkMainPosY = GetChunkMainPos(mousePosy);
+                        int chunkMainPosY = GetChunkMainPos(mousePosY);
                         Chunk ch = GetChunk(chunkMainPosX, chunkMainPosY);
                         // The index whose value matches the cell's tile also picks the dropped
                         // item from ir._blocks.
@@ -539,7 +539,7 @@ public class BlockPlacement : MonoBehaviour
     /// <summary>
     /// Linear search of the chunk children by _position; returns null when none matches.
     /// </summary>
-    private Chunk GetChunk(int ChunkX, int ChunkY)
+    private Chunk GetChunk(int chunkX, int chunkY)
     {
         foreach (Transform chunk in _chunkRoot.transform)
         {
@@ -547,7 +547,7 @@ public class BlockPlacement : MonoBehaviour
 
             int x = ch._position.x;
             int y = ch._position.y;
-            if (x == ChunkX && y == ChunkY)
+            if (x == chunkX && y == chunkY)
             {
                 return ch;
             }
