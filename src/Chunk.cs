@@ -256,7 +256,7 @@ public class Chunk : MonoBehaviour
                     }
                 }
                 int
-                    itemType = Convert.ToInt32(spriteString[0]) - 48,
+                    itemType = spriteString[0] - '0',
                     spriteType = Convert.ToInt32(spriteString.Substring(1)),
                     frozen = 0;
 

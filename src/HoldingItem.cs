@@ -21,7 +21,7 @@ public class HoldingItem : MonoBehaviour
         // The current item is a category digit followed by a one-digit index, the same code Chunk
         // writes.
         char itemType = i._currentItem[0];
-        int spriteType = i._currentItem[1] - 48;
+        int spriteType = i._currentItem[1] - '0';
 
         for (int i = 0; i < _holdingItems.Count; i++)
         {
