@@ -175,7 +175,7 @@ public class Player : ITakeDamage
             {
                 _jumpCount = _jumpCountValue;
                 _isJumping = false;
-                if (pa._jump1)
+                if (pa._canLand)
                 {
                     pa.StopJump();
                 }

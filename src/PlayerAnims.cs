@@ -16,7 +16,7 @@ public class PlayerAnims : MonoBehaviour
     private float _randAnim;
     private Vector3 _playersStartPosition;
     [HideInInspector]
-    public bool _jump, _jump1, _tree, _block, _sword;
+    public bool _jump, _canLand, _tree, _block, _sword;
     private bool _start;
     public void Start()
     {
@@ -99,7 +99,7 @@ public class PlayerAnims : MonoBehaviour
         _anim.SetBool(_anims[3], true);
     }
     /// <summary>
-    /// _jump blocks idle starts and walk changes in Player. _jump1 is set 0.4 s later so landing
+    /// _jump blocks idle starts and walk changes in Player. _canLand is set 0.4 s later so landing
     /// does not stop the jump on its first frame.
     /// </summary>
     public void Jump()
@@ -137,7 +137,7 @@ public class PlayerAnims : MonoBehaviour
     {
         _anim.SetBool(_anims[5], false);
         _jump = false;
-        _jump1 = false;
+        _canLand = false;
     }
     IEnumerator StopStoneShooting()
     {
@@ -197,6 +197,6 @@ public class PlayerAnims : MonoBehaviour
     IEnumerator StartJump()
     {
         yield return new WaitForSeconds(0.4f);
-        _jump1 = true;
+        _canLand = true;
     }
 }
