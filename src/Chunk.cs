@@ -39,7 +39,7 @@ public class Chunk : MonoBehaviour
         _canSave;
     int
         _newGame,
-        _backGroundRoot,
+        _layerFlag,
         _size;
     float
         _red,
@@ -61,8 +61,8 @@ public class Chunk : MonoBehaviour
     void Start()
     {
         _size = g._size;
-        _backGroundRoot = 0;
-        if (_backGround) _backGroundRoot = 1;
+        _layerFlag = 0;
+        if (_backGround) _layerFlag = 1;
         _red = 0;
         _green = 0.7f;
         // The slot number picks the MapData folder, so chunks of different slots never share
@@ -74,7 +74,7 @@ public class Chunk : MonoBehaviour
         SetPosition();
         // A save file exists per chunk position and layer; the main scene always regenerates,
         // because its map folder is wiped at start.
-        if (File.Exists(Application.persistentDataPath + "/MapData" + _newGame + "/" + SaveSystem._mapPath + "." + _saveName + _backGroundRoot) && !g._mainScene)
+        if (File.Exists(Application.persistentDataPath + "/MapData" + _newGame + "/" + SaveSystem._mapPath + "." + _saveName + _layerFlag) && !g._mainScene)
         {
             loadTrees();
             StartCoroutine(loadMap());
@@ -128,7 +128,7 @@ public class Chunk : MonoBehaviour
         }
         // The layer flag is appended to the name, so foreground and background of one position are
         // saved to separate files.
-        SaveSystem.SaveMap(this, _saveName + _backGroundRoot, _newGame);
+        SaveSystem.SaveMap(this, _saveName + _layerFlag, _newGame);
     }
     /// <summary>
     /// Writes triples of local x, local y and tile index, with -1 for empty or unknown tiles;
@@ -288,7 +288,7 @@ public class Chunk : MonoBehaviour
     }
     IEnumerator loadMap()
     {
-        MapData data = SaveSystem.LoadMap(_saveName + _backGroundRoot, _newGame);
+        MapData data = SaveSystem.LoadMap(_saveName + _layerFlag, _newGame);
         _tilesToSave = data._tilesToSave;
         _treesToSave = data._treesToSave;
         int index = 0;
@@ -313,7 +313,7 @@ public class Chunk : MonoBehaviour
     void loadTrees()
     {
         _canSave = false;
-        MapData data = SaveSystem.LoadMap(_saveName + _backGroundRoot, _newGame);
+        MapData data = SaveSystem.LoadMap(_saveName + _layerFlag, _newGame);
         _treesToSave = data._treesToSave;
 
         List<float> treesColorsToSave = new List<float>();
@@ -365,7 +365,7 @@ public class Chunk : MonoBehaviour
     {
         // The delay gives the world time to load before items are placed and fall.
         yield return new WaitForSeconds(0.7f);
-        MapData data = SaveSystem.LoadMap(_saveName + _backGroundRoot, _newGame);
+        MapData data = SaveSystem.LoadMap(_saveName + _layerFlag, _newGame);
         _itemsToSave = data._itemsToSave;
         for (int i = 0; i < _itemsToSave.Count; i += 6)
         {
